@@ -1,0 +1,71 @@
+using System;
+using UnityEngine;
+using Boo.Lang.Runtime;
+using Random = UnityEngine.Random;
+using Object = System.Object;
+using Array = System.Array;
+using Hash = Boo.Lang.Hash;
+
+[Serializable]
+public class ConfettiScrap : MonoBehaviour
+{
+	virtual public void Awake()
+	{
+		state = 0;
+	}
+
+	virtual public void Start()
+	{
+	}
+
+	virtual public void Update()
+	{
+		ConfettiScrap self = this;
+		if (state == 1)
+		{
+			float sec = Time.deltaTime;
+			mc.y += speed * sec;
+			mc.rotation += rotSpeed * sec;
+			if (mc.y > 800)
+			{
+				self.reset();
+			}
+		}
+	}
+
+	virtual public void init(int _typeId, ConfettiShower _spawner)
+	{
+		ConfettiScrap self = this;
+		spawner = _spawner;
+		mc = new pumpkin.display.MovieClip(RuntimeServices.op_Addition("fla/peekaboo.swf:McConfetti", _typeId));
+		self.reset();
+		state = 1;
+	}
+
+	private void reset()
+	{
+		if (spawner.state == 3 && Random.Range(0, spawner.STOP_DURATION) <= (Time.realtimeSinceStartup - spawner.stopTime))
+		{
+			state = 2;
+			mc.y += 100;
+			spawner.mc.removeChild(mc);
+		}
+		else
+		{
+			mc.x = Random.Range(0f, 1364f);
+			mc.y = (0 - 25);
+			speed = Random.Range(100f, 200f);
+			rotSpeed = Random.Range(-90, 90);
+		}
+	}
+
+	virtual public void kill()
+	{
+	}
+
+	public pumpkin.display.MovieClip mc;
+	private float speed;
+	private float rotSpeed;
+	private ConfettiShower spawner;
+	private int state;
+}
