@@ -88,6 +88,10 @@ public class Constants : MonoBehaviour
 	public static float INTRO_FRAME_RATE = 30f;
 	[System.NonSerialized]
 	public static float TUTORIAL_DELAY = 10;
+	[System.NonSerialized]
+	public static int SCENE_WIDTH = 1364;
+	[System.NonSerialized]
+	public static int MAX_LEVELS = 3;
 
 	virtual public void Main()
 	{

@@ -21,7 +21,7 @@ public class CreatureCreator : MonoBehaviour
 	{
 	}
 
-	virtual public IEnumerator init(j _main)
+	virtual public IEnumerator init(Main _main)
 	{
 		main = _main;
 		mc = new pumpkin.display.MovieClip("fla/peekaboo.swf:McCreatureCreator");
@@ -268,7 +268,7 @@ public class CreatureCreator : MonoBehaviour
 	private List<CreatureSection> sections;
 	private CreatureSection dragSection;
 	private Vector2 homePos;
-	public j main;
+	public Main main;
 	private bool initialized;
 	public bool valid;
 	private float curPopTimeStart;

@@ -125,7 +125,7 @@ public class Level : MonoBehaviour
 				MovieClip _mc= (_do as MovieClip);
 				_mc.gotoAndStop(1);
 				_mc.addFrameScript(1, game.onClickMeStartFrame);
-				_mc.addEventListener(MouseEvent.MOUSE_DOWN, ((e) => game.onClickMeClick(e)));
+				_mc.addEventListener(MouseEvent.MOUSE_DOWN, ((e) => game.onClickMeClick(e as MouseEvent)));
 			}
 		}
 		int _hidingplaceId = Random.@Range(0, hidingplaces.Count);

@@ -25,7 +25,7 @@ public class Splash : MonoBehaviour
 
 	public MovieClip mc;
 
-	private j main;
+	private Main main;
 
 	private MovieClip mcPlay;
 
@@ -75,7 +75,7 @@ public class Splash : MonoBehaviour
 	{
 	}
 
-	public virtual void init(j _main, bool _showAnimIn, int _contentOffset)
+	public virtual void init(Main _main, bool _showAnimIn, int _contentOffset)
 	{
 		this.main = _main;
 		this.contentOffset = _contentOffset;
