@@ -51,7 +51,7 @@ public class CreatureCreator : MonoBehaviour
 		initialized = true;
 		seperateSections = true;
 		yield return new WaitForSeconds(0.5f);
-		main.contentHolder.addEventListener(pumpkin.events.MouseEvent.MOUSE_DOWN, e => onPressed((pumpkin.events.MouseEvent)e));
+		main.contentHolder.addEventListener(pumpkin.events.MouseEvent.MOUSE_DOWN, onPressedEvent);
 		startPopping();
 	}
 
@@ -151,7 +151,7 @@ public class CreatureCreator : MonoBehaviour
 
 	private IEnumerator onCreationDone()
 	{
-		main.contentHolder.removeEventListener(pumpkin.events.MouseEvent.MOUSE_DOWN, e => onPressed((pumpkin.events.MouseEvent)e));
+		main.contentHolder.removeEventListener(pumpkin.events.MouseEvent.MOUSE_DOWN, onPressedEvent);
 		state = "done";
 		yield return new WaitForSeconds(0.5f);
 		seperateSections = false;
@@ -188,6 +188,11 @@ public class CreatureCreator : MonoBehaviour
 	private void onCreatedCreatureScaleDone()
 	{
 		pumpkin.tweener.Tweener.addTween(mcCreatedCreature, new Hash { { "time", 0.3f }, { "scaleX", 1 }, { "scaleY", 1 }, { "transition", "easeInSine" } });
+	}
+
+	private void onPressedEvent(pumpkin.events.CEvent e)
+	{
+		onPressed(e as pumpkin.events.MouseEvent);
 	}
 
 	private void onPressed(pumpkin.events.MouseEvent e)
@@ -234,7 +239,7 @@ public class CreatureCreator : MonoBehaviour
 
 	virtual public void kill()
 	{
-		main.contentHolder.removeEventListener(pumpkin.events.MouseEvent.MOUSE_DOWN, e => onPressed((pumpkin.events.MouseEvent)e));
+		main.contentHolder.removeEventListener(pumpkin.events.MouseEvent.MOUSE_DOWN, onPressedEvent);
 		GameObject.DestroyImmediate(goSections);
 		GameObject.DestroyImmediate(goCreatedCreature);
 	}
