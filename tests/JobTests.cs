@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class JobTests
@@ -62,7 +64,7 @@ public class JobTests
 	public void AHintShowsOverTheGuestsHidingPlaceAfterFiveSecondsAndGoesOnADrag()
 	{
 		string output = StartProgram.Run("click mcPlay\nwait 3.1\nwait 5.4\nshow McLevel1/mcGuestHolder\nshow McTutorial\npress McLevel1/mcHidingplace1\nshow McLevel1\n");
-		var guest = System.Text.RegularExpressions.Regex.Match(output.After("show McLevel1/mcGuestHolder"), "McGuest. .*(x=.* y=[0-9.]*)").Groups[1].Value;
+		var guest = Regex.Match(output.After("show McLevel1/mcGuestHolder"), "McGuest. .*(x=.* y=[0-9.]*)").Groups[1].Value;
 		Assert.Matches("McTutorial .*" + guest, output.After("show McTutorial"));
 		Assert.DoesNotContain("McTutorial", output.After("show McLevel1"));
 	}
@@ -76,5 +78,56 @@ public class JobTests
 		Assert.Matches("mcClickMe 3/10 playing", output.After("show McGame"));
 		Assert.Contains("mcClickMe1 1/10 x=600", output.After("show McLevel1"));
 		Assert.Contains("mcClickMe 1/10 x=", output.After("show mcClickMe"));
+	}
+
+	[Fact]
+	public void TheCreatorMakesASavedCreatureFromThreeTapsAndASecondGameMakesAnother()
+	{
+		string prefs = "";
+		string output = StartProgram.Run(StartProgram.Levels + "click McCreatureCreator\nwait 1.5\nclick McCreatureCreator\nwait 1.6\n" +
+			"click McCreatureCreator\nwait 1\nshow mcCreatedCreature\nwait 4.5\nshow McSplash\nwait 15\nshow mcConfettiHolder\n" + StartProgram.WholeGame, ref prefs);
+		Assert.Matches("(?s)klods.*cc_part_selected_1.*klods.*cc_part_selected_2.*klods.*cc_part_selected_3.*> wait 1\n.*all_3_found.*> show mcCreatedCreature", output);
+		Assert.Contains("applause", output.After("wait 4.5"));
+		Assert.Contains("McConfetti", output.After("show McSplash"));
+		Assert.DoesNotContain("McConfetti", output.After("show mcConfettiHolder"));
+		Assert.DoesNotContain("Exception", output);
+		var saved = Regex.Match(prefs, "creatures=(\\d),(\\d),(\\d);\\d,\\d,\\d\n");
+		Assert.True(saved.Success, prefs);
+		Assert.Matches($"McCreaturefeet .*\n.*\n.*\n *McCreaturePartsAll {8 + int.Parse(saved.Groups[1].Value)}/20 feet", output.After("show mcCreatedCreature"));
+		Assert.Matches($"McCreaturePartsAll {15 + int.Parse(saved.Groups[2].Value)}/20 bodies", output.After("show mcCreatedCreature"));
+		Assert.Matches($"McCreaturePartsAll {1 + int.Parse(saved.Groups[3].Value)}/20 heads", output.After("show mcCreatedCreature"));
+		Assert.Contains("nextcreatureid=2", prefs);
+	}
+
+	[Fact]
+	public void TheFeetOfferedLastFitTheChosenBody()
+	{
+		// with this seed, and no fit rule, a narrow foot would stand under a body with a hole
+		string prefs = "";
+		StartProgram.Run(StartProgram.WholeGame, ref prefs, seed: 4);
+		var parts = Regex.Match(prefs, "creatures=(\\d),(\\d),\\d");
+		int feet = 7 + int.Parse(parts.Groups[1].Value), body = 14 + int.Parse(parts.Groups[2].Value);
+		Assert.False(Constants.CREATURE_PART_HASHOLE[feet] && Constants.CREATURE_PART_ISNARROW[body], prefs);
+		Assert.False(Constants.CREATURE_PART_ISNARROW[feet] && Constants.CREATURE_PART_HASHOLE[body], prefs);
+	}
+
+	[Fact]
+	public void SavedCreaturesStandInTheGameAndAnEighthReplacesTheOldest()
+	{
+		string prefs = "creatures=0,0,0;1,1,1;2,2,2;3,3,3;4,4,4;5,5,5;6,1,6\nnextcreatureid=0\n";
+		string output = StartProgram.Run("click mcPlay\nwait 5\nclick McLevel1/mcCreature0\nshow McGame\n" + StartProgram.FindAllGuests + "wait 3\n" +
+			string.Concat(Enumerable.Repeat("click McCreatureCreator\nwait 1.5\n", 3)) + "wait 6\n", ref prefs);
+		string game = output.After("show McGame");
+		Assert.Matches("McLevel1.*\n *mcCreature0.*\n *McCreaturefeet \\d+/50 (jump|jiggle|4jumps)", game);
+		Assert.Matches("mcCreature1.*\n *McCreaturefeet.*\n.*\n.*\n *McCreaturePartsAll 14/20", game);
+		Assert.Matches("mcUl(.*\n)* *mcCreature0.*\n *McCreaturefeet.*\n.*\n.*\n *McCreaturePartsAll 11/20", game);
+		Assert.DoesNotMatch("mcDummy \\d/8", game);
+		Assert.Matches("creatures=\\d,\\d,\\d;1,1,1;2,2,2;3,3,3;4,4,4;5,5,5;6,1,6\n", prefs);
+		Assert.DoesNotContain("creatures=0,0,0", prefs);
+		Assert.Contains("nextcreatureid=1", prefs);
+
+		string few = StartProgram.Run("click mcPlay\nwait 5\nshow McGame\n", "creatures=1,2,3;4,5,6\n");
+		Assert.Matches("mcUl(.*\n)* *mcCreature0.*\n *mcDummy 5/8", few.After("show McGame"));
+		Assert.Matches("McLevel1.*\n *mcCreature0.*\n *McCreaturefeet(.*\n)* *mcCreature1.*\n *mcDummy 8/8", few.After("show McGame"));
 	}
 }

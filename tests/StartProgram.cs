@@ -10,9 +10,11 @@ static class StartProgram
 	public static readonly string FindAllGuests = string.Concat(Enumerable.Range(1, 3).Select(level =>
 		string.Concat(Enumerable.Range(1, 3).Select(k => $"press McLevel{level}/mcHidingplace{k}\nmove 0 -200\nrelease\n")) + "wait 4\n"));
 
-	// a whole game from the splash: play, the three levels, three taps in the creature creator, back to the splash
-	public static readonly string WholeGame = "click mcPlay\nwait 5\n" + FindAllGuests + "wait 3\n" +
-		string.Concat(Enumerable.Repeat("click McCreatureCreator\nwait 1.5\n", 3)) + "wait 6\n";
+	// from the splash through the three levels to the creature creator
+	public static readonly string Levels = "click mcPlay\nwait 5\n" + FindAllGuests + "wait 3\n";
+
+	// a whole game: the levels, three taps in the creature creator, back to the splash
+	public static readonly string WholeGame = Levels + string.Concat(Enumerable.Repeat("click McCreatureCreator\nwait 1.5\n", 3)) + "wait 6\n";
 
 	// prefs: the save file before the run ("name=value" lines); after the run it holds what the game saved
 	public static string Run(string commands, ref string prefs, int seed = 1)
