@@ -210,8 +210,6 @@ namespace UnityEngine
 	public struct Vector3
 	{
 		public float x, y, z;
-
-		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 	}
 
 	public static class Mathf
@@ -279,7 +277,7 @@ namespace UnityEngine
 
 	public class AudioClip : Object
 	{
-		public float length;
+		internal float length;
 		internal string path;
 
 		internal AudioClip(string file, string folder)

@@ -130,4 +130,45 @@ public class JobTests
 		Assert.Matches("mcUl(.*\n)* *mcCreature0.*\n *mcDummy 5/8", few.After("show McGame"));
 		Assert.Matches("McLevel1.*\n *mcCreature0.*\n *McCreaturefeet(.*\n)* *mcCreature1.*\n *mcDummy 8/8", few.After("show McGame"));
 	}
+
+	[Fact]
+	public void BackLeavesTheGameOrCreatorForTheSplashWhereItOpensTheQuitDialog()
+	{
+		string output = StartProgram.Run("click mcPlay\nwait 5\nback\nshow\nwait 1\n" + StartProgram.Levels + "back\nshow\nback\nshow mcDialogQuit\nwait 1\n" +
+			"back\nwait 0.5\nshow mcDialogQuit\nclick mcDialogQuitNo\nwait 0.5\nshow mcDialogQuit\nback\nwait 0.5\nshow mcDialogQuit\nclick mcDialogQuitYes\nshow\n");
+		Assert.Contains("McSplash", output.After("show"));
+		Assert.DoesNotContain("McGame", output.After("show"));
+		Assert.Contains("McSplash", output.After("show", 2));
+		Assert.DoesNotContain("McCreatureCreator", output.After("show", 2));
+		Assert.Contains("hidden", output.After("show mcDialogQuit"));
+		Assert.Contains("mcDialogQuit 10/20 on x=682 y=384\n", output.After("show mcDialogQuit", 2));
+		Assert.Contains("mcDialogQuit 20/20 off", output.After("show mcDialogQuit", 3));
+		Assert.Contains("mcDialogQuit 10/20 on x=682 y=384\n", output.After("show mcDialogQuit", 4));
+		Assert.Contains("Application.Quit", output.After("click mcDialogQuitYes"));
+		Assert.DoesNotContain("> show\n", output.After("click mcDialogQuitYes"));
+		Assert.DoesNotContain("Exception", output);
+	}
+
+	[Fact]
+	public void TheParentsButtonOpensAndClosesThePanelWhosePagesOpen()
+	{
+		string output = StartProgram.Run("click mcParentsButton/mcBtn\nwait 0.5\nshow mcParentsButton\nshow mcParents\n" +
+			"click mcClose\nwait 0.5\nshow mcParents\nclick mcTerms\nclick mcPrivacy\nclick mcCookie\n");
+		Assert.Contains("mcParentsButton 6/10 on", output.After("show mcParentsButton"));
+		Assert.Contains("mcParents 6/10 on", output.After("show mcParents"));
+		Assert.Contains("mcParents 1/10 off", output.After("show mcParents", 2));
+		Assert.EndsWith("OpenURL http://aboutus.toymaker.example/en-us/legal-notice/", output.After("click mcTerms"));
+		Assert.Contains("OpenURL http://aboutus.toymaker.example/en-us/legal-notice/privacy-policy/", output.After("click mcPrivacy"));
+		Assert.Contains("OpenURL http://aboutus.toymaker.example/en-us/cookieinfo/", output.After("click mcCookie"));
+	}
+
+	[Fact]
+	public void APauseEndsTheAnalyticsSessionAndTheResumeStartsOneAgain()
+	{
+		string output = StartProgram.Run("pause\npause\nclick mcPlay\nwait 5\n");
+		Assert.Contains("STFAnalytics: session 1 ended", output.After("pause"));
+		Assert.Contains("STFAnalytics: session 2 started (1)", output.After("pause", 2));
+		Assert.Contains("STFAnalytics: event Start clicked", output.After("click mcPlay"));
+		Assert.Contains("ELNERENAnalytics: event Proceeding to level 1", output.After("wait 5"));
+	}
 }

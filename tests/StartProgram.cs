@@ -39,10 +39,11 @@ static class StartProgram
 		return Run(commands, ref prefs);
 	}
 
-	// what the command printed, up to the next command
-	public static string After(this string output, string command)
+	// what the nth such command printed, up to the next command
+	public static string After(this string output, string command, int nth = 1)
 	{
-		int start = output.IndexOf("> " + command + "\n");
+		int start = -1;
+		for (int i = 0; i < nth; i++) start = output.IndexOf("> " + command + "\n", start + 1);
 		int end = output.IndexOf("\n> ", start + 1);
 		return output.Substring(start, (end < 0 ? output.Length : end) - start);
 	}
