@@ -31,8 +31,9 @@ public class JobTests
 		Assert.Contains("music_peek_a_boo_main_loop", output.After("wait 5"));
 		Assert.Contains("ELNERENAnalytics: event Proceeding to level 1", output.After("wait 5"));
 
-		string skipped = StartProgram.Run("click mcPlay\nwait 1.2\nclick McIntro\n");
+		string skipped = StartProgram.Run("click mcPlay\nwait 1.2\nclick McIntro\nclick McIntro\n");
 		Assert.Contains("Proceeding to level 1", skipped.After("click McIntro"));
+		Assert.DoesNotContain("Proceeding", skipped.After("click McIntro", 2));
 	}
 
 	[Fact]

@@ -181,7 +181,7 @@ public class Game : MonoBehaviour
 		intro = new MovieClip("fla/peekaboo_intro.swf:McIntro");
 		introBg = new MovieClip("fla/peekaboo_intro.swf:McIntroBg");
 		intro.gotoAndStop(1);
-		intro.addEventListener(MouseEvent.CLICK, e => onIntroClicked(e as MouseEvent));
+		intro.addEventListener(MouseEvent.CLICK, e => { if(state == "intro") onIntroClicked(e as MouseEvent); });
 		arena.addChild(introBg);
 		arena.addChild(intro);
 		
