@@ -19,8 +19,7 @@ namespace pumpkin.events
 {
 	public class CEvent
 	{
-		public string type;
-		public object target;
+		internal string type;
 		public object currentTarget;
 
 		public CEvent(string type) { this.type = type; }
@@ -119,7 +118,6 @@ namespace pumpkin.display
 		// on this object, then bubbling up its parents to the stage
 		internal void dispatch(CEvent e)
 		{
-			e.target = this;
 			for (DisplayObject o = this; o != null; o = o.parent)
 			{
 				e.currentTarget = o;
@@ -225,7 +223,7 @@ namespace pumpkin.display
 		{
 			if (!playing || totalFrames < 2) return;
 			frame = frame % totalFrames + 1;
-			if (scripts.TryGetValue(frame, out var script)) Engine.Try(() => script(new CEvent("enterFrame") { target = this, currentTarget = this }));
+			if (scripts.TryGetValue(frame, out var script)) Engine.Try(() => script(new CEvent("enterFrame") { currentTarget = this }));
 		}
 	}
 
