@@ -1,10 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using pumpkin.display;
 using UnityEngine;
 using Xunit;
 
-// SoundHub and SaveFile as the game's code calls them, in this process
+// SoundHub, SaveFile and the kills as the game's code calls them, in this process
 public class CalledPartsTests
 {
 	[Fact]
@@ -48,5 +49,29 @@ public class CalledPartsTests
 		Assert.DoesNotContain("3,3,3", prefs);
 		Assert.Contains("nextcreatureid=4", prefs);
 		Assert.Contains("volume=0.25", prefs);
+	}
+
+	[Fact]
+	public void KillTakesEveryPartOfACreatureAndTheSplashsConfettiOffTheirHolders()
+	{
+		Player.AddSoundHub(new GameObject("Main Camera"));
+		Globals.CREATURES.Add(new System.Collections.Generic.List<int> { 1, 2, 3 });
+		var saved = new DisplayObjectContainer();
+		var creature = new GameObject("goLevels").AddComponent(typeof(Creature)) as Creature;
+		creature.init(Globals.CREATURES.Count - 1, saved);
+		var made = new DisplayObjectContainer();
+		var createdCreature = new GameObject("goCreatedCreature").AddComponent(typeof(CreatedCreature)) as CreatedCreature;
+		createdCreature.init(1, 2, 3, made);
+		Assert.Equal(3, saved.numChildren);
+		creature.kill();
+		createdCreature.kill();
+		Assert.Equal(0, saved.numChildren);
+		Assert.Equal(0, made.numChildren);
+
+		var splash = new GameObject("Main Camera").AddComponent(typeof(Splash)) as Splash;
+		splash.init(null, true, 0);
+		splash.createConfettiShower();
+		splash.kill();
+		Assert.Equal(0, (splash.mc.getChildByName("mcConfettiHolder") as DisplayObjectContainer).numChildren);
 	}
 }

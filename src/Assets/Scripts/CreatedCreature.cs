@@ -104,7 +104,10 @@ public class CreatedCreature : MonoBehaviour
 
 	virtual public void kill()
 	{
-		mcCreature.removeChildAt(0);
+		for (int i = 0; i < parts.Count; i++)
+		{
+			mcCreature.removeChild(parts[i]);
+		}
 	}
 
 	virtual public void Update()

@@ -249,7 +249,7 @@ public class Splash : MonoBehaviour
 		if (this.goConfettiShower)
 		{
 			this.showConfetti = false;
-			this.mc.removeChild(this.confettiShower.mc);
+			this.confettiShowerHolder.removeChild(this.confettiShower.mc);
 			this.confettiShower.kill();
 			UnityEngine.Object.DestroyImmediate(this.goConfettiShower);
 		}
