@@ -9,15 +9,6 @@ namespace Boo.Lang
 	public class Hash : Hashtable { }
 }
 
-namespace Boo.Lang.Runtime
-{
-	public static class RuntimeServices
-	{
-		public static string op_Addition(object a, object b) => string.Concat(a, b);
-		public static bool EqualityOperator(object a, object b) => Equals(a, b);
-	}
-}
-
 namespace UnityScript.Lang
 {
 	public class Array : List<object>

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Boo.Lang.Runtime;
 using Random = UnityEngine.Random;
 using Object = System.Object;
 using Array = System.Array;
@@ -37,7 +36,7 @@ public class ConfettiScrap : MonoBehaviour
 	{
 		ConfettiScrap self = this;
 		spawner = _spawner;
-		mc = new pumpkin.display.MovieClip(RuntimeServices.op_Addition("fla/peekaboo.swf:McConfetti", _typeId));
+		mc = new pumpkin.display.MovieClip("fla/peekaboo.swf:McConfetti" + _typeId);
 		self.reset();
 		state = 1;
 	}

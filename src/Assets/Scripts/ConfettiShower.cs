@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Boo.Lang.Runtime;
 using Random = UnityEngine.Random;
 using Object = System.Object;
 using Array = System.Array;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Boo.Lang.Runtime;
 using Random = UnityEngine.Random;
 using Object = System.Object;
 using Array = System.Array;

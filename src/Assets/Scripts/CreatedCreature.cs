@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Boo.Lang.Runtime;
 using Random = UnityEngine.Random;
 using Object = System.Object;
 using Array = System.Array;
@@ -46,7 +45,7 @@ public class CreatedCreature : MonoBehaviour
 		for (int i = 0; i < Constants.CREATURE_PART_TYPES.Count; i++)
 		{
 			int partId = partIds[i];
-			pumpkin.display.MovieClip mcPart = new pumpkin.display.MovieClip(RuntimeServices.op_Addition("fla/peekaboo.swf:McCreature", Constants.CREATURE_PART_TYPES[i]));
+			pumpkin.display.MovieClip mcPart = new pumpkin.display.MovieClip("fla/peekaboo.swf:McCreature" + Constants.CREATURE_PART_TYPES[i]);
 			mcPart.gotoAndStop("idle");
 			parts.Add(mcPart);
 			pumpkin.display.MovieClip mcHolder = mcPart.getChildByName("mcHolder") as pumpkin.display.MovieClip;
@@ -120,7 +119,7 @@ public class CreatedCreature : MonoBehaviour
 		}
 		else if (currentState == "animating")
 		{
-			if (parts[0].currentLabel == RuntimeServices.op_Addition(animLabel, " done"))
+			if (parts[0].currentLabel == animLabel + " done")
 			{
 				self.animDone();
 			}

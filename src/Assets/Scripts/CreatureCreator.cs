@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using Boo.Lang.Runtime;
 using Random = UnityEngine.Random;
 using Object = System.Object;
 using Array = System.Array;
@@ -95,7 +94,7 @@ public class CreatureCreator : MonoBehaviour
 				nextPopTime += Constants.CREATURE_SECTION_POP_OFFSET_TIME;
 			}
 		}
-		print(RuntimeServices.op_Addition("Nextpoptime: ", nextPopTime));
+		print("Nextpoptime: " + nextPopTime);
 	}
 
 	virtual public void placeSectionsY(bool _animateIt)
@@ -199,7 +198,7 @@ public class CreatureCreator : MonoBehaviour
 	{
 		CreatureCreator self = this;
 		SoundHub.playSound("klods");
-		SoundHub.playSound(RuntimeServices.op_Addition("cc_part_selected_", 3 - nextSectionId));
+		SoundHub.playSound("cc_part_selected_" + (3 - nextSectionId));
 		sections[nextSectionId].showReaction();
 		sections[nextSectionId].createFlare();
 		nextSectionId--;

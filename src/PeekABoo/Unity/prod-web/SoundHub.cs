@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using UnityScript.Lang;
 using Boo.Lang;
-using Boo.Lang.Runtime;
 using UnityEngine;
 
 [Serializable]
@@ -42,7 +41,7 @@ public class SoundHub : MonoBehaviour
 	public static string GetSoundName(string nam)
 	{
 		string result;
-		if (RuntimeServices.EqualityOperator(SoundHub.table, null))
+		if (SoundHub.table == null)
 		{
 			result = "skid";
 		}
@@ -59,7 +58,7 @@ public class SoundHub : MonoBehaviour
 		SoundHub.audioSources.Clear();
 		for (int i = 0; i < this.numOfAudioSources; i++)
 		{
-			GameObject gameObject = new GameObject(RuntimeServices.op_Addition("AudioSource", i.ToString()));
+			GameObject gameObject = new GameObject("AudioSource" + i);
 			AudioSource audioSource = (AudioSource)gameObject.AddComponent(typeof(AudioSource));
 			SoundHub.audioSources.Add(audioSource);
 		}
@@ -70,7 +69,7 @@ public class SoundHub : MonoBehaviour
 			{
 				SoundHub.table[categories[j]] = new UnityScript.Lang.Array();
 				UnityScript.Lang.Array names = SoundHub.table[categories[j]] as UnityScript.Lang.Array;
-				UnityEngine.Object[] clips = Resources.LoadAll(RuntimeServices.op_Addition("sounds/", categories[j]), typeof(AudioClip));
+				UnityEngine.Object[] clips = Resources.LoadAll("sounds/" + categories[j], typeof(AudioClip));
 				for (int k = 0; k < clips.Length; k++)
 				{
 					names.Add(((AudioClip)clips[k]).name);
@@ -104,7 +103,7 @@ public class SoundHub : MonoBehaviour
 				return;
 			}
 		}
-		SoundHub.musicSource.clip = Resources.Load(RuntimeServices.op_Addition("sounds/music/", soundName)) as AudioClip;
+		SoundHub.musicSource.clip = Resources.Load("sounds/music/" + soundName) as AudioClip;
 		SoundHub.musicSource.loop = false;
 		SoundHub.musicSource.Play(0uL);
 		SoundHub.curMusicName = soundName;
