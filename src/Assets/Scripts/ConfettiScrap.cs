@@ -19,7 +19,6 @@ public class ConfettiScrap : MonoBehaviour
 
 	virtual public void Update()
 	{
-		ConfettiScrap self = this;
 		if (state == 1)
 		{
 			float sec = Time.deltaTime;
@@ -27,17 +26,16 @@ public class ConfettiScrap : MonoBehaviour
 			mc.rotation += rotSpeed * sec;
 			if (mc.y > 800)
 			{
-				self.reset();
+				reset();
 			}
 		}
 	}
 
 	virtual public void init(int _typeId, ConfettiShower _spawner)
 	{
-		ConfettiScrap self = this;
 		spawner = _spawner;
 		mc = new pumpkin.display.MovieClip("fla/peekaboo.swf:McConfetti" + _typeId);
-		self.reset();
+		reset();
 		state = 1;
 	}
 

@@ -22,7 +22,6 @@ public class ConfettiShower : MonoBehaviour
 
 	virtual public void Update()
 	{
-		ConfettiShower self = this;
 		if (state == 1)
 		{
 			float sec = Time.deltaTime;
@@ -30,7 +29,7 @@ public class ConfettiShower : MonoBehaviour
 			if (lastScrapTime >= scrapDelay)
 			{
 				lastScrapTime = 0;
-				self.spawnScrap(nbScraps % 5);
+				spawnScrap(nbScraps % 5);
 				nbScraps++;
 				if (nbScraps >= MAX_NB_SCRAPS)
 				{

@@ -21,15 +21,14 @@ public class CreatedCreature : MonoBehaviour
 
 	virtual public void init(int _partId0, int _partId1, int _partId2, pumpkin.display.DisplayObjectContainer _mcCreature)
 	{
-		CreatedCreature self = this;
 		mcCreature = _mcCreature;
 		animTypes = new System.Collections.Generic.List<string>();
 		animTypes.Add("jump");
 		animTypes.Add("jiggle");
 		animTypes.Add("4jumps");
-		self.createCreature(_partId0, _partId1, _partId2);
+		createCreature(_partId0, _partId1, _partId2);
 		state = "idle";
-		self.playAnim("jump");
+		playAnim("jump");
 	}
 
 	private void createCreature(int _partId0, int _partId1, int _partId2)
@@ -65,9 +64,8 @@ public class CreatedCreature : MonoBehaviour
 
 	private void playAnim(string _label)
 	{
-		CreatedCreature self = this;
 		state = "animating";
-		self.gotoAndPlay(_label);
+		gotoAndPlay(_label);
 	}
 
 	private void gotoAndPlay(string _label)
@@ -81,9 +79,8 @@ public class CreatedCreature : MonoBehaviour
 
 	private void stopAnim()
 	{
-		CreatedCreature self = this;
 		state = "idle";
-		self.gotoAndStop("idle");
+		gotoAndStop("idle");
 	}
 
 	private void gotoAndStop(string _label)
@@ -97,8 +94,7 @@ public class CreatedCreature : MonoBehaviour
 
 	private void animDone()
 	{
-		CreatedCreature self = this;
-		self.stopAnim();
+		stopAnim();
 	}
 
 	virtual public void kill()
@@ -111,17 +107,15 @@ public class CreatedCreature : MonoBehaviour
 
 	virtual public void Update()
 	{
-		CreatedCreature self = this;
-		string currentState = state;
-		if (currentState == "initializing" || currentState == "idle")
+		if (state == "initializing" || state == "idle")
 		{
 			return;
 		}
-		else if (currentState == "animating")
+		else if (state == "animating")
 		{
 			if (parts[0].currentLabel == animLabel + " done")
 			{
-				self.animDone();
+				animDone();
 			}
 		}
 	}

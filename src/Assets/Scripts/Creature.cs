@@ -22,14 +22,13 @@ public class Creature : MonoBehaviour
 
 	virtual public void init(int _creatureId, pumpkin.display.DisplayObjectContainer _mcCreature)
 	{
-		Creature self = this;
 		creatureId = _creatureId;
 		mcCreature = _mcCreature;
 		animTypes = new System.Collections.Generic.List<string>();
 		animTypes.Add("jump");
 		animTypes.Add("jiggle");
 		animTypes.Add("4jumps");
-		self.createCreature();
+		createCreature();
 		state = "idle";
 	}
 
@@ -65,18 +64,16 @@ public class Creature : MonoBehaviour
 
 	private void onClick(pumpkin.events.MouseEvent e)
 	{
-		Creature self = this;
 		if (state == "idle")
 		{
-			self.playRandomAnim();
+			playRandomAnim();
 		}
 	}
 
 	private void playAnim(string _label)
 	{
-		Creature self = this;
 		state = "animating";
-		self.gotoAndPlay(_label);
+		gotoAndPlay(_label);
 	}
 
 	private void gotoAndPlay(string _label)
@@ -90,9 +87,8 @@ public class Creature : MonoBehaviour
 
 	private void stopAnim()
 	{
-		Creature self = this;
 		state = "idle";
-		self.gotoAndStop("idle");
+		gotoAndStop("idle");
 	}
 
 	private void gotoAndStop(string _label)
@@ -106,15 +102,13 @@ public class Creature : MonoBehaviour
 
 	private void playRandomAnim()
 	{
-		Creature self = this;
 		int rdmIntVal = Random.Range(0, animTypes.Count);
-		self.playAnim(animTypes[rdmIntVal]);
+		playAnim(animTypes[rdmIntVal]);
 	}
 
 	private void animDone()
 	{
-		Creature self = this;
-		self.stopAnim();
+		stopAnim();
 	}
 
 	virtual public void kill()
@@ -127,25 +121,23 @@ public class Creature : MonoBehaviour
 
 	virtual public void Update()
 	{
-		Creature self = this;
 		float sec = Time.deltaTime;
-		string currentState = state;
-		if (currentState == "initializing")
+		if (state == "initializing")
 		{
 			return;
 		}
-		else if (currentState == "idle")
+		else if (state == "idle")
 		{
 			if (Random.value < (0.25f * sec))
 			{
-				self.playRandomAnim();
+				playRandomAnim();
 			}
 		}
-		else if (currentState == "animating")
+		else if (state == "animating")
 		{
 			if (parts[0].currentLabel == animLabel + " done")
 			{
-				self.animDone();
+				animDone();
 			}
 		}
 	}

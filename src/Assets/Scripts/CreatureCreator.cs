@@ -27,8 +27,7 @@ public class CreatureCreator : MonoBehaviour
 		mcSectionSeperator = mc.getChildByName("mcSectionSeperator") as pumpkin.display.DisplayObjectContainer;
 		mcSectionSeperator.x = (float)0;
 		mcSectionSeperator.alpha = (float)0;
-		double _scaleX = 1364 / mcSectionSeperator.width;
-		mcSectionSeperator.scaleX = (float)_scaleX;
+		mcSectionSeperator.scaleX = Constants.SCENE_WIDTH / mcSectionSeperator.width;
 		mcFlare = new pumpkin.display.MovieClip("fla/peekaboo.swf:McFlareAnim");
 		mcFlare.visible = false;
 		mcFlare.stop();
@@ -64,10 +63,9 @@ public class CreatureCreator : MonoBehaviour
 
 	private void startPopping()
 	{
-		CreatureCreator self = this;
 		state = "popping";
 		curPopSectionId = 0;
-		self.placeSectionsY(false);
+		placeSectionsY(false);
 		nextPopTime = Time.realtimeSinceStartup + Constants.CREATURE_SECTION_POP_DELAY;
 		curPopTimeStart = nextPopTime;
 	}
@@ -143,8 +141,7 @@ public class CreatureCreator : MonoBehaviour
 		}
 		mcSectionSeperator.y = sections[1].mc.y;
 		double seperatorHeight = sections[1].mc.y - sections[2].mc.y;
-		double _scaleY = seperatorHeight / mcSectionSeperator.srcHeight;
-		mcSectionSeperator.scaleY = (float)_scaleY;
+		mcSectionSeperator.scaleY = (float)(seperatorHeight / mcSectionSeperator.srcHeight);
 		mcCreatedCreature.y = sections[0].mc.y;
 	}
 
@@ -196,7 +193,6 @@ public class CreatureCreator : MonoBehaviour
 
 	private void onPressed(pumpkin.events.MouseEvent e)
 	{
-		CreatureCreator self = this;
 		SoundHub.playSound("klods");
 		SoundHub.playSound("cc_part_selected_" + (3 - nextSectionId));
 		sections[nextSectionId].showReaction();
@@ -204,7 +200,7 @@ public class CreatureCreator : MonoBehaviour
 		nextSectionId--;
 		if (nextSectionId == -1)
 		{
-			self.StartCoroutine(onCreationDone());
+			StartCoroutine(onCreationDone());
 		}
 	}
 
@@ -245,21 +241,19 @@ public class CreatureCreator : MonoBehaviour
 
 	virtual public void Update()
 	{
-		CreatureCreator self = this;
-		string currentState = state;
-		if (currentState == "popping")
+		if (state == "popping")
 		{
 			if (Time.realtimeSinceStartup >= nextPopTime)
 			{
-				self.showNextPart();
+				showNextPart();
 			}
-			self.placeSectionsY(true);
+			placeSectionsY(true);
 		}
-		else if (currentState == "done")
+		else if (state == "done")
 		{
-			self.placeSectionsY(true);
+			placeSectionsY(true);
 		}
-		self.validateCreature();
+		validateCreature();
 	}
 
 	private pumpkin.display.MovieClip mcFlare;

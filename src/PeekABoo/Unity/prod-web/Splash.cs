@@ -302,12 +302,11 @@ public class Splash : MonoBehaviour
 			if (!this.logoEnterStarted)
 			{
 				this.logoEnterStarted = true;
-				MovieClip logoTarget = this.mcLogo;
 				Boo.Lang.Hash hash = new Boo.Lang.Hash();
 				hash.Add("time", 0.7f);
 				hash.Add("x", this.contentOffset);
 				hash.Add("transition", "easeOutSine");
-				Tweener.addTween(logoTarget, hash).OnComplete(new TweenerObj.Callback(this.onLogoEnterDone));
+				Tweener.addTween(this.mcLogo, hash).OnComplete(new TweenerObj.Callback(this.onLogoEnterDone));
 			}
 		}
 		if (this.logoEnterDone)
@@ -319,12 +318,11 @@ public class Splash : MonoBehaviour
 			if (!this.parentsEnterStarted)
 			{
 				this.parentsEnterStarted = true;
-				MovieClip parentsTarget = this.mcParents;
 				Boo.Lang.Hash hash2 = new Boo.Lang.Hash();
 				hash2.Add("time", 0.5f);
 				hash2.Add("x", 1364 - this.contentOffset);
 				hash2.Add("transition", "easeOutSine");
-				Tweener.addTween(parentsTarget, hash2).OnComplete(new TweenerObj.Callback(this.onParentsEnterDone));
+				Tweener.addTween(this.mcParents, hash2).OnComplete(new TweenerObj.Callback(this.onParentsEnterDone));
 			}
 		}
 		if (this.parentsEnterDone)
