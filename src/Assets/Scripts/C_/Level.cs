@@ -92,7 +92,7 @@ public class Level : MonoBehaviour
 		}
 		if ((_levelId == 1)) {
 			_creature = (mc.getChildByName("mcCreature1") as DisplayObjectContainer);
-			if ((Globals.CREATURES.Count == 7)) {
+			if ((Globals.CREATURES.Count == Constants.NB_CREATURES)) {
 				_creature.removeChildAt(0);
 				game.addCreature(6, _creature);
 			}

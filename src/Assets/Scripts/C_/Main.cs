@@ -47,7 +47,7 @@ public class Main : MonoBehaviour
 		float _maxRatio = 1.3333334f;
 		float _tweakedScreenRatio = Mathf.Max(Mathf.Min(_screenSizeRatio, _minRatio), _maxRatio);
 		float _ratioDistance = _screenSizeRatio/_tweakedScreenRatio;
-		int _pillarBoxSize = (int)((_ratioDistance - 1) * 1364 * _currentScale / 2);
+		int _pillarBoxSize = (int)((_ratioDistance - 1) * Constants.SCENE_WIDTH * _currentScale / 2);
 		stage.x = _pillarBoxSize;
 		contentHolder = new DisplayObjectContainer();
 		stage.addChild(contentHolder);
@@ -106,7 +106,7 @@ public class Main : MonoBehaviour
 	{
 		creatureCreator = (goHolder.AddComponent(typeof(CreatureCreator)) as CreatureCreator);
 		creatureCreator.StartCoroutine(creatureCreator.init(this));
-		creatureCreator.mc.x = 1364;
+		creatureCreator.mc.x = Constants.SCENE_WIDTH;
 		contentHolder.addChild(creatureCreator.mc);
 		Boo.Lang.Hash _props = new Boo.Lang.Hash();
 		_props.Add("time", 1);

@@ -109,7 +109,7 @@ public class Splash : MonoBehaviour
 		this.mcParents.gotoAndStop("off");
 		if (!_showAnimIn)
 		{
-			this.mcParents.x = (float)(1364 - this.contentOffset);
+			this.mcParents.x = Constants.SCENE_WIDTH - this.contentOffset;
 		}
 		this.parentsEnterStarted = (!_showAnimIn);
 		this.parentsEnterDone = (!_showAnimIn);
@@ -237,7 +237,7 @@ public class Splash : MonoBehaviour
 	private void onParentsEnterDone()
 	{
 		this.parentsEnterDone = true;
-		this.mcParents.x = (float)(1364 - this.contentOffset);
+		this.mcParents.x = Constants.SCENE_WIDTH - this.contentOffset;
 	}
 
 	public virtual void kill()
@@ -320,14 +320,14 @@ public class Splash : MonoBehaviour
 				this.parentsEnterStarted = true;
 				Boo.Lang.Hash hash2 = new Boo.Lang.Hash();
 				hash2.Add("time", 0.5f);
-				hash2.Add("x", 1364 - this.contentOffset);
+				hash2.Add("x", Constants.SCENE_WIDTH - this.contentOffset);
 				hash2.Add("transition", "easeOutSine");
 				Tweener.addTween(this.mcParents, hash2).OnComplete(new TweenerObj.Callback(this.onParentsEnterDone));
 			}
 		}
 		if (this.parentsEnterDone)
 		{
-			this.mcParents.x = (float)(1364 - this.contentOffset);
+			this.mcParents.x = Constants.SCENE_WIDTH - this.contentOffset;
 		}
 	}
 

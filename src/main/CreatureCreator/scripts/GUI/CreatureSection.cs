@@ -227,7 +227,7 @@ public class CreatureSection : MonoBehaviour {
 				break;
 			case "dragging":				
 				var menuSize = creator.main.scaledContentOffset;
-				if (mc.parent.mouseX > menuSize && mc.parent.mouseX < 1364 - menuSize && mc.parent.mouseY > 0 && mc.parent.mouseY < 768) {
+				if (mc.parent.mouseX > menuSize && mc.parent.mouseX < Constants.SCENE_WIDTH - menuSize && mc.parent.mouseY > 0 && mc.parent.mouseY < 768) {
 					oldPos.Add(mc.x);
 					oldPosTime.Add(Time.realtimeSinceStartup);
 					if (oldPos.Count > 5) {
