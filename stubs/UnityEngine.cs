@@ -297,7 +297,7 @@ namespace UnityEngine
 
 		public bool isPlaying => Time.time < end;
 
-		public void Play(ulong delay = 0)
+		public void Play()
 		{
 			Console.WriteLine(gameObject.name + " plays " + clip.path);
 			end = Time.time + clip.length;

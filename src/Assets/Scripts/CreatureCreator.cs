@@ -25,8 +25,8 @@ public class CreatureCreator : MonoBehaviour
 		main = _main;
 		mc = new pumpkin.display.MovieClip("fla/peekaboo.swf:McCreatureCreator");
 		mcSectionSeperator = mc.getChildByName("mcSectionSeperator") as pumpkin.display.DisplayObjectContainer;
-		mcSectionSeperator.x = (float)0;
-		mcSectionSeperator.alpha = (float)0;
+		mcSectionSeperator.x = 0;
+		mcSectionSeperator.alpha = 0;
 		mcSectionSeperator.scaleX = Constants.SCENE_WIDTH / mcSectionSeperator.width;
 		mcFlare = new pumpkin.display.MovieClip("fla/peekaboo.swf:McFlareAnim");
 		mcFlare.visible = false;

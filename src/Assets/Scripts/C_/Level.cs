@@ -6,7 +6,6 @@ using pumpkin.events;
 using pumpkin.swf;
 using pumpkin.text;
 using pumpkin.tweener;
-using @string = System.String;
 
 [System.Serializable]
 public class Level : MonoBehaviour
@@ -47,7 +46,7 @@ public class Level : MonoBehaviour
 			break;
 		case "idle":
 			if ((guest.currentLabel == "idle done")) {
-				if ((Random.@Range(0f, 1f) < 0.3f)) {
+				if ((Random.Range(0f, 1f) < 0.3f)) {
 					guest.gotoAndPlay("peek");
 				}
 				else {
@@ -128,7 +127,7 @@ public class Level : MonoBehaviour
 				_mc.addEventListener(MouseEvent.MOUSE_DOWN, ((e) => game.onClickMeClick(e as MouseEvent)));
 			}
 		}
-		int _hidingplaceId = Random.@Range(0, hidingplaces.Count);
+		int _hidingplaceId = Random.Range(0, hidingplaces.Count);
 		hidingplaceWithGuest = hidingplaces[_hidingplaceId];
 		hidingplaceWithGuest.addGuest(guestType);
 		guest = new MovieClip("fla/peekaboo_guests.swf:McGuest" + guestType);

@@ -122,11 +122,11 @@ public class Main : MonoBehaviour
 	
 	public virtual void androidBack()
 	{
-		if (((UnityEngine.Object)game)) {
+		if (game) {
 			game.kill();
 			contentHolder.removeChild(game.mc);
 			DestroyImmediate(game);
-			if (((UnityEngine.Object)creatureCreator)) {
+			if (creatureCreator) {
 				creatureCreator.kill();
 				contentHolder.removeChild(creatureCreator.mc);
 				DestroyImmediate(creatureCreator);

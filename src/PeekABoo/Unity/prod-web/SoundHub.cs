@@ -105,7 +105,7 @@ public class SoundHub : MonoBehaviour
 		}
 		SoundHub.musicSource.clip = Resources.Load("sounds/music/" + soundName) as AudioClip;
 		SoundHub.musicSource.loop = false;
-		SoundHub.musicSource.Play(0uL);
+		SoundHub.musicSource.Play();
 		SoundHub.curMusicName = soundName;
 		SoundHub.nextMusicName = nextSound;
 	}

@@ -98,7 +98,7 @@ public class Splash : MonoBehaviour
 		this.mcLogo = this.mc.getChildByName("mcLogo") as MovieClip;
 		if (!_showAnimIn)
 		{
-			this.mcLogo.x = (float)this.contentOffset;
+			this.mcLogo.x = this.contentOffset;
 		}
 		this.logoEnterStarted = (!_showAnimIn);
 		this.logoEnterDone = (!_showAnimIn);
@@ -231,7 +231,7 @@ public class Splash : MonoBehaviour
 	private void onLogoEnterDone()
 	{
 		this.logoEnterDone = true;
-		this.mcLogo.x = (float)this.contentOffset;
+		this.mcLogo.x = this.contentOffset;
 	}
 
 	private void onParentsEnterDone()
@@ -311,7 +311,7 @@ public class Splash : MonoBehaviour
 		}
 		if (this.logoEnterDone)
 		{
-			this.mcLogo.x = (float)this.contentOffset;
+			this.mcLogo.x = this.contentOffset;
 		}
 		if (this.mc.currentLabel == "enter_for_parents")
 		{
