@@ -192,10 +192,10 @@ public class Hidingplace : MonoBehaviour
 				
 				// drag window outside while button down
 				Vector2 curPos = new Vector2(mc.parent.mouseX-dragStartPos.x, mc.parent.mouseY-dragStartPos.y);
-				float originalMagnitude = 500;
-				float dragWindowMove = Mathf.Min(originalMagnitude, curPos.magnitude);
-				float diceFactor = Mathf.Min(curPos.magnitude, originalMagnitude)/originalMagnitude;
-				float dragBias = dragWindowMove-diceFactor*diceFactor*300;
+				float maxMagnitude = 500;
+				float dragWindowMove = Mathf.Min(maxMagnitude, curPos.magnitude);
+				float dragRatio = Mathf.Min(curPos.magnitude, maxMagnitude)/maxMagnitude;
+				float dragBias = dragWindowMove-dragRatio*dragRatio*300;
 				curPos.Normalize();
 				curPos.Scale(new Vector2(dragBias, dragBias));
 				mc.x = homePos.x+curPos.x;

@@ -158,8 +158,8 @@ public class Splash : MonoBehaviour
 			this.quitLabel = "off";
 		}
 		this.mcQuit.visible = true;
-		MovieClip movieClip = (this.mcQuit.getChildByName("mcDialogQuitNo") as MovieClip);
-		movieClip.gotoAndStop(1);
+		MovieClip noButton = (this.mcQuit.getChildByName("mcDialogQuitNo") as MovieClip);
+		noButton.gotoAndStop(1);
 	}
 
 	public virtual void onYesClick(MouseEvent e)
@@ -169,8 +169,8 @@ public class Splash : MonoBehaviour
 
 	public virtual void onNoClick(MouseEvent e)
 	{
-		MovieClip movieClip = (this.mcQuit.getChildByName("mcDialogQuitNo") as MovieClip);
-		movieClip.gotoAndStop(2);
+		MovieClip noButton = (this.mcQuit.getChildByName("mcDialogQuitNo") as MovieClip);
+		noButton.gotoAndStop(2);
 		this.quitLabel = "off";
 	}
 
@@ -302,11 +302,11 @@ public class Splash : MonoBehaviour
 			if (!this.logoEnterStarted)
 			{
 				this.logoEnterStarted = true;
-				Boo.Lang.Hash hash = new Boo.Lang.Hash();
-				hash.Add("time", 0.7f);
-				hash.Add("x", this.contentOffset);
-				hash.Add("transition", "easeOutSine");
-				Tweener.addTween(this.mcLogo, hash).OnComplete(new TweenerObj.Callback(this.onLogoEnterDone));
+				Boo.Lang.Hash logoProps = new Boo.Lang.Hash();
+				logoProps.Add("time", 0.7f);
+				logoProps.Add("x", this.contentOffset);
+				logoProps.Add("transition", "easeOutSine");
+				Tweener.addTween(this.mcLogo, logoProps).OnComplete(new TweenerObj.Callback(this.onLogoEnterDone));
 			}
 		}
 		if (this.logoEnterDone)
@@ -318,11 +318,11 @@ public class Splash : MonoBehaviour
 			if (!this.parentsEnterStarted)
 			{
 				this.parentsEnterStarted = true;
-				Boo.Lang.Hash hash2 = new Boo.Lang.Hash();
-				hash2.Add("time", 0.5f);
-				hash2.Add("x", Constants.SCENE_WIDTH - this.contentOffset);
-				hash2.Add("transition", "easeOutSine");
-				Tweener.addTween(this.mcParents, hash2).OnComplete(new TweenerObj.Callback(this.onParentsEnterDone));
+				Boo.Lang.Hash parentsProps = new Boo.Lang.Hash();
+				parentsProps.Add("time", 0.5f);
+				parentsProps.Add("x", Constants.SCENE_WIDTH - this.contentOffset);
+				parentsProps.Add("transition", "easeOutSine");
+				Tweener.addTween(this.mcParents, parentsProps).OnComplete(new TweenerObj.Callback(this.onParentsEnterDone));
 			}
 		}
 		if (this.parentsEnterDone)
