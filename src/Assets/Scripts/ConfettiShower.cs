@@ -1,9 +1,5 @@
 using System;
 using UnityEngine;
-using Random = UnityEngine.Random;
-using Object = System.Object;
-using Array = System.Array;
-using Hash = Boo.Lang.Hash;
 
 [Serializable]
 public class ConfettiShower : MonoBehaviour

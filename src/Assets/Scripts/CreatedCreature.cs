@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Random = UnityEngine.Random;
-using Object = System.Object;
-using Array = System.Array;
-using Hash = Boo.Lang.Hash;
 
 [Serializable]
 public class CreatedCreature : MonoBehaviour

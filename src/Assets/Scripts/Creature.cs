@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Random = UnityEngine.Random;
-using Object = System.Object;
-using Array = System.Array;
-using Hash = Boo.Lang.Hash;
 
 [Serializable]
 public class Creature : MonoBehaviour

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using Random = UnityEngine.Random;
-using Object = System.Object;
-using Array = System.Array;
 using Hash = Boo.Lang.Hash;
 
 [Serializable]
