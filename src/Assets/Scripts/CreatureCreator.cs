@@ -174,7 +174,7 @@ public class CreatureCreator : MonoBehaviour
 		goCreatedCreature = new GameObject("goCreatedCreature");
 		CreatedCreature script = ((CreatedCreature)(goCreatedCreature.AddComponent(typeof(CreatedCreature))));
 		script.init(sections[0].partId, sections[1].partId, sections[2].partId, mcCreatedCreature);
-		pumpkin.tweener.Tweener.addTween(mcCreatedCreature, new Hash { { "time", 0.3f }, { "scaleX", 1.2f }, { "scaleY", 1.2f }, { "transition", "easeOutSine" } }).OnComplete(new pumpkin.tweener.TweenerObj.Callback(onCreatedCreatureScaleDone));
+		pumpkin.tweener.Tweener.addTween(mcCreatedCreature, new Hash { { "time", 0.3f }, { "scaleX", 1.2f }, { "scaleY", 1.2f }, { "transition", "easeOutSine" } }).OnComplete(onCreatedCreatureScaleDone);
 		mcCreatedCreature.visible = true;
 	}
 

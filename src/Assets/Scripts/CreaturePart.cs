@@ -20,14 +20,14 @@ public class CreaturePart
 		mc.visible = true;
 		mc.scaleX = 0.7f;
 		mc.scaleY = 0.7f;
-		pumpkin.tweener.Tweener.addTween(mc, new Hash { { "time", 0.5f }, { "scaleX", 1.2f }, { "scaleY", 1.2f }, { "transition", "easeOutQuad" } }).OnComplete(new pumpkin.tweener.TweenerObj.Callback(onPopAnimKey));
+		pumpkin.tweener.Tweener.addTween(mc, new Hash { { "time", 0.5f }, { "scaleX", 1.2f }, { "scaleY", 1.2f }, { "transition", "easeOutQuad" } }).OnComplete(onPopAnimKey);
 		isTweening = true;
 		mc.updateFrame(null);
 	}
 
 	virtual public void onPopAnimKey()
 	{
-		pumpkin.tweener.Tweener.addTween(mc, new Hash { { "time", 0.5f }, { "scaleX", 0.9f }, { "scaleY", 0.9f }, { "transition", "easeInQuad" } }).OnComplete(new pumpkin.tweener.TweenerObj.Callback(onPopAnimDone));
+		pumpkin.tweener.Tweener.addTween(mc, new Hash { { "time", 0.5f }, { "scaleX", 0.9f }, { "scaleY", 0.9f }, { "transition", "easeInQuad" } }).OnComplete(onPopAnimDone);
 		mc.updateFrame(null);
 	}
 

@@ -86,7 +86,7 @@ public class Splash : MonoBehaviour
 		this.confettiShowerHolder.mouseEnabled = false;
 		if (_showAnimIn)
 		{
-			this.mc.addFrameScript(this.mc.totalFrames, new MovieClipPlayer.FrameCallback(this.onLastFrame));
+			this.mc.addFrameScript(this.mc.totalFrames, this.onLastFrame);
 		}
 		else
 		{
@@ -306,7 +306,7 @@ public class Splash : MonoBehaviour
 				logoProps.Add("time", 0.7f);
 				logoProps.Add("x", this.contentOffset);
 				logoProps.Add("transition", "easeOutSine");
-				Tweener.addTween(this.mcLogo, logoProps).OnComplete(new TweenerObj.Callback(this.onLogoEnterDone));
+				Tweener.addTween(this.mcLogo, logoProps).OnComplete(this.onLogoEnterDone);
 			}
 		}
 		if (this.logoEnterDone)
@@ -322,7 +322,7 @@ public class Splash : MonoBehaviour
 				parentsProps.Add("time", 0.5f);
 				parentsProps.Add("x", Constants.SCENE_WIDTH - this.contentOffset);
 				parentsProps.Add("transition", "easeOutSine");
-				Tweener.addTween(this.mcParents, parentsProps).OnComplete(new TweenerObj.Callback(this.onParentsEnterDone));
+				Tweener.addTween(this.mcParents, parentsProps).OnComplete(this.onParentsEnterDone);
 			}
 		}
 		if (this.parentsEnterDone)
