@@ -43,9 +43,9 @@ public class Main : MonoBehaviour
 		stage = ((MovieClipOverlayCameraBehaviour)(GetComponent(typeof(MovieClipOverlayCameraBehaviour)))).stage;
 		float _currentScale = (screenSize.y / 768f);
 		float _screenSizeRatio = (screenSize.x / screenSize.y);
-		float _minRatio = 1.7760416f;
-		float _maxRatio = 1.3333334f;
-		float _tweakedScreenRatio = Mathf.Max(Mathf.Min(_screenSizeRatio, _minRatio), _maxRatio);
+		float _maxRatio = 1.7760416f;
+		float _minRatio = 1.3333334f;
+		float _tweakedScreenRatio = Mathf.Max(Mathf.Min(_screenSizeRatio, _maxRatio), _minRatio);
 		float _ratioDistance = _screenSizeRatio/_tweakedScreenRatio;
 		int _pillarBoxSize = (int)((_ratioDistance - 1) * Constants.SCENE_WIDTH * _currentScale / 2);
 		stage.x = _pillarBoxSize;
@@ -55,10 +55,10 @@ public class Main : MonoBehaviour
 		stage.addChild(appFrame);
 		contentHolder.scaleX = _currentScale;
 		contentHolder.scaleY = _currentScale;
-		contentOffset = (int)((1 - (_tweakedScreenRatio - _maxRatio) / (_minRatio - _maxRatio)) * 340 * _currentScale / 2);
+		contentOffset = (int)((1 - (_tweakedScreenRatio - _minRatio) / (_maxRatio - _minRatio)) * 340 * _currentScale / 2);
 		scaledContentOffset = (int)(contentOffset / _currentScale);
 		contentHolder.x = -contentOffset;
-		appFrame.scaleX = (_currentScale * (_tweakedScreenRatio / _maxRatio));
+		appFrame.scaleX = (_currentScale * (_tweakedScreenRatio / _minRatio));
 		appFrame.scaleY = _currentScale;
 		getCreatures();
 		showSplash(false);
