@@ -47,7 +47,7 @@ public class ConfettiScrap : MonoBehaviour
 		else
 		{
 			mc.x = Random.Range(0f, Constants.SCENE_WIDTH);
-			mc.y = (0 - 25);
+			mc.y = -25;
 			speed = Random.Range(100f, 200f);
 			rotSpeed = Random.Range(-90, 90);
 		}
